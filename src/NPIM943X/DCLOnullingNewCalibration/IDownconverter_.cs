@@ -15,6 +15,20 @@ namespace Agilent.NPIM943X.DCLOnullingNewCalibration
         Preamp = 1
     }
 
+    [System.Runtime.InteropServices.ComVisible(true)]
+    [Obfuscation(Exclude = true)]
+    public enum LowbandPaths
+    {
+        Bypass = 0,
+        Preamp = 1
+    }
+
+    [System.Runtime.InteropServices.ComVisible(true)]
+    [Obfuscation(Exclude = true)]
+    public enum IfOutputFilters
+    {
+    }
+
 
     /// <summary>
     /// The values 0 to 2 are relied on: the alignment switch treats anything other than 300 and

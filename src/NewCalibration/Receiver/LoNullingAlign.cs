@@ -35,6 +35,18 @@ namespace Agilent.NewCalibration.Receiver
         }
     }
 
+    internal delegate void PrintDebugInfor(PrintDebugInforArgs args);
+
+    internal delegate void UpdateProgress(updateProgressArgs args);
+
+    internal enum AdjustStatus
+    {
+        AdjustPosQ,
+        AdjustNegQ,
+        AdjustPosI,
+        AdjustNegI
+    }
+
     public class LoNullingAlign
     {
         #region private data

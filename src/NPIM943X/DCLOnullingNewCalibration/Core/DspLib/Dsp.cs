@@ -704,14 +704,14 @@ namespace Agilent.NPIM943X.DCLOnullingNewCalibration.Core.DspLib
             for (k = 0, f = fmin * t; k < len; k++, f += step)
             {
 
-                l = (int)(dl = Math.Floor(f));
+                l = (int)(dl = Math.Floor(Math.Abs(f)));
 
                 // The sinc-sum form below is 0/0 at f = 0, so its limit a[0] is used directly.
                 if (f == 0.0)
                 {
                     sum = a[0];
                 }
-                else if (dl == f && l < n)
+                else if (dl == Math.Abs(f) && l < n)
                 {
                     sum = a[l] / 2.0;
                 }
@@ -1226,7 +1226,7 @@ namespace Agilent.NPIM943X.DCLOnullingNewCalibration.Core.DspLib
                int terms, int p0, double[] weight)
         {
             // d is the matrix of power sums in Toeplitz form, with the highest powers at index 0.
-            // The result x lists coefficients from the highest power down to power p0.
+            // The result x lists coefficients from power p0 upward.
             double[] d = new double[2 * terms - 1];  // Symmetric Toeplitz array
             double[] x = new double[terms];          // Solution vector
             double[] y = new double[terms];          // Forcing function vector
@@ -1954,8 +1954,8 @@ namespace Agilent.NPIM943X.DCLOnullingNewCalibration.Core.DspLib
                 r = (g * k - d * e) * m;
                 s = (-g * a + d * h) * m;
 
-                b = b + r * m;
-                c = c + s * m;
+                b = b + r;
+                c = c + s;
                 if ((Math.Abs(r) <= eps * Math.Abs(b) || Math.Abs(b) < delta) &&
                      (Math.Abs(s) <= eps * Math.Abs(c) || Math.Abs(c) < delta))
                 {
