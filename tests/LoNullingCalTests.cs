@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using Agilent.Instrument;
 using Agilent.NewCalibration.Receiver;
 using Agilent.NPIM943X.DCLOnullingNewCalibration;
@@ -62,16 +64,42 @@ public class LoNullingCalTests
         Assert.True(ReadWith(1412e6, cal.Query(IfFrequencies._1400MHz, 1412e6)) < -50);
     }
 
-    // Index 2 aligns the 300 MHz table at a 2000 MHz LO, where the leakage error is (200, -50).
-    // Its 26 dBm reading needs 16 + 2 * 9 dB of IF attenuation to go below 0 dBm: index 9, (18, 10).
+    // Index 2 aligns the 28-point 2000 MHz table, saved first, and leaves the 300 MHz one. At
+    // 1975 MHz the leakage error is (198, -49): its 26 dBm reading needs 16 + 2 * 9 dB of IF
+    // attenuation to go below 0 dBm: index 9, (18, 10).
     [Fact]
-    public void AlignmentIndexTwoAlignsThe300MHzTableAndSettlesTheIFAttenuator()
+    public void AlignmentIndexTwoAlignsThe2000MHzTableAndSettlesTheIFAttenuator()
     {
-        Assert.Equal(3, cal.Alignment(receiver, analyzer, 2));
-        Assert.Equal(new[] { D + 200, D - 200, D - 50, D + 50 }, cal.Query(IfFrequencies._300MHz, 300e6));
+        Assert.Equal(28, cal.Alignment(receiver, analyzer, 2));
+        Assert.Equal(new[] { D, D, D, D }, cal.Query(IfFrequencies._300MHz, 300e6));
         Assert.Equal(9, receiver.IfAttIndex);
         Assert.Equal(18u, board.AT3);
         Assert.Equal(5u, board.AT27);
+        string file = Temp();
+        cal.SaveData2File(file);
+        Assert.Equal("-25000000.00, 198.00, -49.00, 43812, 43416, 43565, 43663", File.ReadLines(file).First());
+        File.Delete(file);
+    }
+
+    [Fact]
+    public void FieldTablesHoldFivePointsFromMinus25To75MHz()
+    {
+        double[] expected = { -25e6, 0, 25e6, 50e6, 75e6 };
+        Assert.Equal(expected, new LoNull1400FieldDataFatory().CreateLoNulling().Frequencis);
+        Assert.Equal(expected, new LoNull2000FieldDataFatory().CreateLoNulling().Frequencis);
+    }
+
+    // A restored calibration has no constructor run.
+    [Fact]
+    public void AlignmentRunsOnADeserializedCalibration()
+    {
+        Type[] tables = { typeof(IF1400MHzLoNullData), typeof(StepCalLoNullData), typeof(IF2000MHzLoNullData) };
+        DataContractSerializer serializer = new DataContractSerializer(typeof(LoNullingCal), tables);
+        MemoryStream stream = new MemoryStream();
+        serializer.WriteObject(stream, cal);
+        stream.Position = 0;
+        LoNullingCal restored = (LoNullingCal)serializer.ReadObject(stream);
+        Assert.Equal(3, restored.Alignment(receiver, analyzer, 1));
     }
 
     // The internal overload sorts the codes into the board's DAC slots 0=Qp, 1=Qn, 2=In, 3=Ip.
@@ -144,6 +172,19 @@ public class LoNullingCalTests
         Assert.True(feedthrough[0] < -50);
     }
 
+    // At 40 dB of IF attenuation codes within 3 of the null pass, so the aligner keeps a start
+    // that already nulls: the aligned table's point at 310 MHz, not the one at 200 MHz.
+    [Fact]
+    public void SingleFrequencyAlignmentStartsFromTheTableAtTheOffset()
+    {
+        cal.Alignment(receiver, analyzer, 1);
+        receiver.SetIFAtt(16);
+        double[] feedthrough = new double[1];
+        Complex iq = cal.SigleFrquencyAlignment(receiver, analyzer, 1, 10e6, ref feedthrough);
+        Assert.Equal(31.0, iq.re);
+        Assert.Equal(-8.0, iq.im);
+    }
+
     // 330 GHz needs an I correction of 33000 codes, more than the DACs can give.
     [Fact]
     public void SingleFrequencyAlignmentReturnsZeroWhenTheAlignerFails()
@@ -155,14 +196,26 @@ public class LoNullingCalTests
         Assert.True(feedthrough[0] > -50);
     }
 
+    // Also where the decimal separator is a comma.
     [Fact]
     public void SavedTablesReadBackGiveTheSameCodes()
     {
         cal.Alignment(receiver, analyzer, 1);
         string file = Temp();
-        cal.SaveData2File(file);
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        CultureInfo.CurrentCulture = comma;
         LoNullingCal loaded = new LoNullingCal();
-        loaded.ReadDataFromFile(file);
+        try
+        {
+            cal.SaveData2File(file);
+            loaded.ReadDataFromFile(file);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         File.Delete(file);
         foreach (double lo in new[] { 280e6, 310e6 })
             Assert.Equal(cal.Query(IfFrequencies._300MHz, lo), loaded.Query(IfFrequencies._300MHz, lo));

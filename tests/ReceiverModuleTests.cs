@@ -1,4 +1,5 @@
 using Agilent.Instrument;
+using Agilent.MimeVia.ModuleDriver.TRxModule.Boards.DownConverter;
 using Agilent.NewCalibration.Receiver;
 using Agilent.NPIM943X.DCLOnullingNewCalibration;
 using Agilent.NPIM943X.Downconverter;
@@ -35,7 +36,8 @@ public class ReceiverModuleTests
         Assert.True(analyzer.ReadMakerAmplitude(1) < -50);
     }
 
-    // IFAttP1: index 3 is (6, 10); the post attenuator goes out halved. Out of range clamps.
+    // IFAttP1: index 3 is (6, 10); the post attenuator goes out halved. Out of range clamps to
+    // the table's own 17 entries, even after a 32-entry table was built.
     [Fact]
     public void SetIFAttUsesTheTableAndClampsTheIndex()
     {
@@ -44,8 +46,22 @@ public class ReceiverModuleTests
         Assert.Equal(5u, board.AT27);
         receiver.SetIFAtt(-1);
         Assert.Equal(0u, board.AT3);
-        receiver.SetIFAtt(99);
+        new IFAttP15();
+        receiver.SetIFAtt(20);
         Assert.Equal(30u, board.AT3);
+    }
+
+    // IFAttP15: 2 dB a step from 0 to 62, neither stage above 32.
+    [Fact]
+    public void IFAttP15StepsTwoDbUpTo62()
+    {
+        IFAttP15 table = new IFAttP15();
+        for (int i = 0; i < 32; i++)
+        {
+            AbstractIFAttenuator.IfAttenSetting setting = table.QueryIfAttenSetting(i);
+            Assert.Equal(2 * i, setting.PreAtt + setting.PostAtt);
+            Assert.True(setting.PreAtt <= 32 && setting.PostAtt <= 32);
+        }
     }
 
     [Fact]

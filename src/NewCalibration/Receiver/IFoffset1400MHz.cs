@@ -60,7 +60,7 @@ namespace Agilent.NewCalibration.Receiver
             double startF = -25e6;
             double stepF = 25e6;
             double stopF = 90e6;
-            int size = (int)Math.Round((stopF - startF) / stepF) + 1;
+            int size = (int)Math.Round((stopF - startF) / stepF);
             this.Frequencis = new double[size];
             for (int i = 0; i < Frequencis.Length; i++)
             {

@@ -455,7 +455,7 @@ namespace Agilent.NewCalibration.Receiver
                 }
                 // The next index is probed to check that the attenuator step acts linearly here;
                 // if so, the lower index is restored.
-                mReceiver.SetDownConverterIFAtt( IfAttIndex + 1);
+                mReceiver.SetDownConverterIFAtt(Math.Min(IfAttIndex + 1, Agilent.MimeVia.ModuleDriver.TRxModule.Boards.DownConverter.AbstractIFAttenuator.TotalNumber - 1));
                 feedthroughUpper = mAlignRecevier.GetFeedThrough();
                 difference = Feedthrough - feedthroughUpper;
 

@@ -4,6 +4,8 @@ using System.Text;
 using Agilent.NPIM943X.DCLOnullingNewCalibration.Core.DspLib;
 using Agilent.NPIM943X.DCLOnullingNewCalibration;
 using System.IO;
+using System.Globalization;
+using System.Runtime.Serialization;
 using Agilent.Instrument;
 
 namespace Agilent.NewCalibration.Receiver
@@ -36,6 +38,12 @@ namespace Agilent.NewCalibration.Receiver
         private LoNullingData mNullingData2000MHz = null;
 
         public LoNullingCal()
+        {
+            InitializeConfiguration();
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
         {
             InitializeConfiguration();
         }
@@ -128,14 +136,16 @@ namespace Agilent.NewCalibration.Receiver
             LoNullingAlign nullAlignment = new LoNullingAlign(receiverModule, operate, LoNullingCal.DefaultNulling);
 
             Complex Offset = new Complex(0, 0);
-            // Any path other than 1400 MHz, index 2 included, aligns the 300 MHz table.
-            LoNullingData downSampledNullingData = (this.IfFrequencyArray[IfFreq] == IfFrequencies._1400MHz) ? (mNullingData1400MHz) : (mNullingData300MHz);
+            LoNullingData downSampledNullingData = (this.IfFrequencyArray[IfFreq] == IfFrequencies._1400MHz) ? (mNullingData1400MHz) : (this.IfFrequencyArray[IfFreq] == IfFrequencies._2000MHz) ? (mNullingData2000MHz) : (mNullingData300MHz);
             double[] feedthrough = new double[downSampledNullingData.Frequencis.Length];
-            int goodFlag = nullAlignment.LoNullingAlignment(this.IfFrequencyArray[IfFreq], downSampledNullingData.Frequencis, Offset, ref feedthrough);
-            // The aligned frequencies and adjustments overwrite the table whatever goodFlag
-            // reports.
-            nullAlignment.Frequency.CopyTo(downSampledNullingData.Frequencis, 0);
-            nullAlignment.Ajustment.CopyTo(downSampledNullingData.Adjustment, 0);
+            // The aligner marks failed points NaN in the array it is given, so it gets a copy, and
+            // the table is only overwritten when every point passed.
+            int goodFlag = nullAlignment.LoNullingAlignment(this.IfFrequencyArray[IfFreq], (double[])downSampledNullingData.Frequencis.Clone(), Offset, ref feedthrough);
+            if (goodFlag == downSampledNullingData.Frequencis.Length)
+            {
+                nullAlignment.Frequency.CopyTo(downSampledNullingData.Frequencis, 0);
+                nullAlignment.Ajustment.CopyTo(downSampledNullingData.Adjustment, 0);
+            }
             return goodFlag;
         }
 
@@ -146,7 +156,7 @@ namespace Agilent.NewCalibration.Receiver
             Complex Offset = new Complex(0, 0);
             Complex Origanal = new Complex(0, 0);
             double[] targetTone = new double[] { FreqOffset };
-            int[] adc = this.Query(this.IfFrequencyArray[IfFreq], FreqOffset);
+            int[] adc = this.Query(this.IfFrequencyArray[IfFreq], ((this.IfFrequencyArray[IfFreq] == IfFrequencies._1400MHz) ? (1400e6) : (300e6)) + FreqOffset);
             // Integer division truncates toward zero, so codes 43735 and 43494 give 120.
             Origanal.re = (adc[0] - adc[1]) / 2;
             Origanal.im = (adc[2] - adc[3]) / 2;
@@ -170,22 +180,22 @@ namespace Agilent.NewCalibration.Receiver
         {
             try
             {
-                FileStream fs = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.Read);
+                using FileStream fs = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.Read);
                 StreamWriter sw = new StreamWriter(fs);
                 // The capacity argument counts lines, not characters, so it is only a starting
                 // size.
                 StringBuilder sb = new StringBuilder(this.mNullingData2000MHz.DataNumbers + this.mNullingData1400MHz.DataNumbers + this.mNullingData300MHz.DataNumbers + 2);
                 for (int i = 0; i < this.mNullingData2000MHz.DataNumbers; i++)
                 {
-                    sb.AppendLine(string.Format("{0:F}, {1:F2}, {2:F2}, {3}, {4}, {5}, {6}", mNullingData2000MHz.Frequencis[i], mNullingData2000MHz.Adjustment[i].re, mNullingData2000MHz.Adjustment[i].im, DefaultNulling + (int)mNullingData2000MHz.Adjustment[i].re, DefaultNulling - (int)mNullingData2000MHz.Adjustment[i].re, DefaultNulling + (int)mNullingData2000MHz.Adjustment[i].im, DefaultNulling - (int)mNullingData2000MHz.Adjustment[i].im));
+                    sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0:F}, {1:F2}, {2:F2}, {3}, {4}, {5}, {6}", mNullingData2000MHz.Frequencis[i], mNullingData2000MHz.Adjustment[i].re, mNullingData2000MHz.Adjustment[i].im, DefaultNulling + (int)mNullingData2000MHz.Adjustment[i].re, DefaultNulling - (int)mNullingData2000MHz.Adjustment[i].re, DefaultNulling + (int)mNullingData2000MHz.Adjustment[i].im, DefaultNulling - (int)mNullingData2000MHz.Adjustment[i].im));
                 }
                 for (int i = 0; i < this.mNullingData1400MHz.DataNumbers; i++)
                 {
-                    sb.AppendLine(string.Format("{0:F}, {1:F2}, {2:F2}, {3}, {4}, {5}, {6}", mNullingData1400MHz.Frequencis[i], mNullingData1400MHz.Adjustment[i].re, mNullingData1400MHz.Adjustment[i].im, DefaultNulling + (int)mNullingData1400MHz.Adjustment[i].re, DefaultNulling - (int)mNullingData1400MHz.Adjustment[i].re, DefaultNulling + (int)mNullingData1400MHz.Adjustment[i].im, DefaultNulling - (int)mNullingData1400MHz.Adjustment[i].im));
+                    sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0:F}, {1:F2}, {2:F2}, {3}, {4}, {5}, {6}", mNullingData1400MHz.Frequencis[i], mNullingData1400MHz.Adjustment[i].re, mNullingData1400MHz.Adjustment[i].im, DefaultNulling + (int)mNullingData1400MHz.Adjustment[i].re, DefaultNulling - (int)mNullingData1400MHz.Adjustment[i].re, DefaultNulling + (int)mNullingData1400MHz.Adjustment[i].im, DefaultNulling - (int)mNullingData1400MHz.Adjustment[i].im));
                 }
                 for (int i = 0; i < this.mNullingData300MHz.DataNumbers; i++)
                 {
-                    sb.AppendLine(string.Format("{0:F}, {1:F2}, {2:F2}, {3}, {4}, {5}, {6}", mNullingData300MHz.Frequencis[i], mNullingData300MHz.Adjustment[i].re, mNullingData300MHz.Adjustment[i].im, DefaultNulling + (int)mNullingData300MHz.Adjustment[i].re, DefaultNulling - (int)mNullingData300MHz.Adjustment[i].re, DefaultNulling + (int)mNullingData300MHz.Adjustment[i].im, DefaultNulling - (int)mNullingData300MHz.Adjustment[i].im));
+                    sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0:F}, {1:F2}, {2:F2}, {3}, {4}, {5}, {6}", mNullingData300MHz.Frequencis[i], mNullingData300MHz.Adjustment[i].re, mNullingData300MHz.Adjustment[i].im, DefaultNulling + (int)mNullingData300MHz.Adjustment[i].re, DefaultNulling - (int)mNullingData300MHz.Adjustment[i].re, DefaultNulling + (int)mNullingData300MHz.Adjustment[i].im, DefaultNulling - (int)mNullingData300MHz.Adjustment[i].im));
                 }
                 sw.Write(sb.ToString());
                 sw.Close();
@@ -205,7 +215,7 @@ namespace Agilent.NewCalibration.Receiver
         {
             try
             {
-                FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
+                using FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
                 StreamReader sr = new StreamReader(fs);
                 string s;
                 string[] ss;
@@ -214,26 +224,26 @@ namespace Agilent.NewCalibration.Receiver
                 {
                     s = sr.ReadLine();
                     ss = s.Split(new char[] { ',' });
-                    mNullingData2000MHz.Frequencis[i] = Convert.ToDouble(ss[0]);
-                    mNullingData2000MHz.Adjustment[i].re = Convert.ToDouble(ss[1]);
-                    mNullingData2000MHz.Adjustment[i].im = Convert.ToDouble(ss[2]);
+                    mNullingData2000MHz.Frequencis[i] = Convert.ToDouble(ss[0], CultureInfo.InvariantCulture);
+                    mNullingData2000MHz.Adjustment[i].re = Convert.ToDouble(ss[1], CultureInfo.InvariantCulture);
+                    mNullingData2000MHz.Adjustment[i].im = Convert.ToDouble(ss[2], CultureInfo.InvariantCulture);
                 }
                 for (int i = 0; i < this.mNullingData1400MHz.DataNumbers; i++)
                 {
                     s = sr.ReadLine();
                     ss = s.Split(new char[] { ',' });
-                    mNullingData1400MHz.Frequencis[i] = Convert.ToDouble(ss[0]);
-                    mNullingData1400MHz.Adjustment[i].re = Convert.ToDouble(ss[1]);
-                    mNullingData1400MHz.Adjustment[i].im = Convert.ToDouble(ss[2]);
+                    mNullingData1400MHz.Frequencis[i] = Convert.ToDouble(ss[0], CultureInfo.InvariantCulture);
+                    mNullingData1400MHz.Adjustment[i].re = Convert.ToDouble(ss[1], CultureInfo.InvariantCulture);
+                    mNullingData1400MHz.Adjustment[i].im = Convert.ToDouble(ss[2], CultureInfo.InvariantCulture);
                 }
 
                 for (int i = 0; i < this.mNullingData300MHz.DataNumbers; i++)
                 {
                     s = sr.ReadLine();
                     ss = s.Split(new char[] { ',' });
-                    mNullingData300MHz.Frequencis[i] = Convert.ToDouble(ss[0]);
-                    mNullingData300MHz.Adjustment[i].re = Convert.ToDouble(ss[1]);
-                    mNullingData300MHz.Adjustment[i].im = Convert.ToDouble(ss[2]);
+                    mNullingData300MHz.Frequencis[i] = Convert.ToDouble(ss[0], CultureInfo.InvariantCulture);
+                    mNullingData300MHz.Adjustment[i].re = Convert.ToDouble(ss[1], CultureInfo.InvariantCulture);
+                    mNullingData300MHz.Adjustment[i].im = Convert.ToDouble(ss[2], CultureInfo.InvariantCulture);
                 }
 
                 sr.Close();

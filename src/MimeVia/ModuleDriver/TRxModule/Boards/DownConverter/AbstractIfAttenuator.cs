@@ -44,8 +44,8 @@ namespace Agilent.MimeVia.ModuleDriver.TRxModule.Boards.DownConverter
         internal IfAttenSetting QueryIfAttenSetting(int index)
         {
             if (index < 0) index = 0;
-            else if (index >= mTotalNumber)
-                index = mTotalNumber - 1;
+            else if (index >= mIFAttSetting.Length)
+                index = mIFAttSetting.Length - 1;
             IfAttenSetting iaset = mIFAttSetting[index];
             return iaset;
         }

@@ -35,11 +35,11 @@ namespace Agilent.MimeVia.ModuleDriver.TRxModule.Boards.DownConverter
                                                     new IfAttenSetting(20, 28), //at 48;
                                                     new IfAttenSetting(20, 30), //at 50;
                                                     new IfAttenSetting(22, 30), //at 52;
-                                                    new IfAttenSetting(24, 32), //at 54;
-                                                    new IfAttenSetting(26, 32), //at 56;
-                                                    new IfAttenSetting(28, 32), //at 58;
-                                                    new IfAttenSetting(30, 32), //at 60;
-                                                    new IfAttenSetting(32, 32)  //at 62;
+                                                    new IfAttenSetting(22, 32), //at 54;
+                                                    new IfAttenSetting(24, 32), //at 56;
+                                                    new IfAttenSetting(26, 32), //at 58;
+                                                    new IfAttenSetting(28, 32), //at 60;
+                                                    new IfAttenSetting(30, 32)  //at 62;
                                                  };
             mTotalNumber = mIFAttSetting.Length;
         }
