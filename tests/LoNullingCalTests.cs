@@ -81,6 +81,20 @@ public class LoNullingCalTests
         File.Delete(file);
     }
 
+    // 330 GHz is past what the DACs can null, so one of the three points fails and the loaded
+    // table keeps what it held.
+    [Fact]
+    public void AlignmentWithAFailedPointLeavesTheTable()
+    {
+        string file = Temp();
+        File.WriteAllLines(file, Enumerable.Repeat("0, 0, 0", 56).Concat(new[] { "-25000000, 0, 0", "0, 10, 0", "330000000000, 31, 0" }));
+        cal.ReadDataFromFile(file);
+        File.Delete(file);
+        int[] codes = cal.Query(IfFrequencies._300MHz, 310e6);
+        Assert.Equal(2, cal.Alignment(receiver, analyzer, 1));
+        Assert.Equal(codes, cal.Query(IfFrequencies._300MHz, 310e6));
+    }
+
     [Fact]
     public void FieldTablesHoldFivePointsFromMinus25To75MHz()
     {
