@@ -86,13 +86,10 @@ public class LoNullingCalTests
     [Fact]
     public void AlignmentWithAFailedPointLeavesTheTable()
     {
-        string file = Temp();
-        File.WriteAllLines(file, Enumerable.Repeat("0, 0, 0", 56).Concat(new[] { "-25000000, 0, 0", "0, 10, 0", "330000000000, 31, 0" }));
-        cal.ReadDataFromFile(file);
-        File.Delete(file);
-        int[] codes = cal.Query(IfFrequencies._300MHz, 310e6);
-        Assert.Equal(2, cal.Alignment(receiver, analyzer, 1));
-        Assert.Equal(codes, cal.Query(IfFrequencies._300MHz, 310e6));
+        LoNullingCal loaded = Loaded("330000000000, 31, -100000");
+        int[] codes = loaded.Query(IfFrequencies._300MHz, 310e6);
+        Assert.Equal(2, loaded.Alignment(receiver, analyzer, 1));
+        Assert.Equal(codes, loaded.Query(IfFrequencies._300MHz, 310e6));
     }
 
     [Fact]
@@ -134,11 +131,12 @@ public class LoNullingCalTests
     }
 
     // A table loaded from a file: 28 lines of the 2000 MHz table, 28 of the 1400 MHz one, then the
-    // 300 MHz table at -25, 0 and 25 MHz holding (0, 100000), (10, 0) and (31, -100000).
-    LoNullingCal Loaded()
+    // 300 MHz table at -25, 0 and 25 MHz holding (0, 100000), (10, 0) and (31, -100000), or the
+    // given last line.
+    LoNullingCal Loaded(string last = "25000000, 31, -100000")
     {
         string file = Temp();
-        var lines = Enumerable.Repeat("0, 0, 0", 56).Concat(new[] { "-25000000, 0, 100000", "0, 10, 0", "25000000, 31, -100000" });
+        var lines = Enumerable.Repeat("0, 0, 0", 56).Concat(new[] { "-25000000, 0, 100000", "0, 10, 0", last });
         File.WriteAllLines(file, lines);
         LoNullingCal loaded = new LoNullingCal();
         loaded.ReadDataFromFile(file);
