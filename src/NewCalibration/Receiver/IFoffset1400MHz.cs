@@ -75,7 +75,7 @@ namespace Agilent.NewCalibration.Receiver
     {
         internal override LoNullingData CreateLoNulling()
         {
-            return new IF1400MHzLoNullData(); ;
+            return new IF1400MHzLoNullData();
         }
     }
 

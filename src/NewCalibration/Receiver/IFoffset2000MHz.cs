@@ -72,14 +72,14 @@ namespace Agilent.NewCalibration.Receiver
     {
         internal override LoNullingData CreateLoNulling()
         {
-            return new IF2000MHzLoNullData(); ;
+            return new IF2000MHzLoNullData();
         }
     }
     internal class LoNull2000FieldDataFatory : LoNullDataFatory
     {
         internal override LoNullingData CreateLoNulling()
         {
-            return new IF2000MHzLoNullDataField(); ;
+            return new IF2000MHzLoNullDataField();
         }
     }
 
