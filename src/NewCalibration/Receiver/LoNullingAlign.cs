@@ -473,10 +473,10 @@ namespace Agilent.NewCalibration.Receiver
         {
             double Feedthrough = 0;
 
-            int iP = (int)Math.Round((double)mDefaultDacOffset + iq.re);
-            int iN = (int)Math.Round((double)mDefaultDacOffset - iq.re);
-            int qP = (int)Math.Round((double)mDefaultDacOffset + iq.im);
-            int qN = (int)Math.Round((double)mDefaultDacOffset - iq.im);
+            int iP = (int)Math.Round(mDefaultDacOffset + iq.re);
+            int iN = (int)Math.Round(mDefaultDacOffset - iq.re);
+            int qP = (int)Math.Round(mDefaultDacOffset + iq.im);
+            int qN = (int)Math.Round(mDefaultDacOffset - iq.im);
 
             iP = m_Limits_DAC.Clip(iP);
             iN = m_Limits_DAC.Clip(iN);

@@ -124,10 +124,10 @@ namespace Agilent.NewCalibration.Receiver
         private int[] SortData(int Ip, int In, int Qp, int Qn, int[] nulling)
         {
             int[] temp = new int[nulling.Length];
-            temp[(int)Ip] = nulling[(int)LoNullingDACSequenc.LoNullingDACSeqIp];
-            temp[(int)In] = nulling[(int)LoNullingDACSequenc.LoNullingDACSeqIn];
-            temp[(int)Qp] = nulling[(int)LoNullingDACSequenc.LoNullingDACSeqQp];
-            temp[(int)Qn] = nulling[(int)LoNullingDACSequenc.LoNullingDACSeqQn];
+            temp[Ip] = nulling[(int)LoNullingDACSequenc.LoNullingDACSeqIp];
+            temp[In] = nulling[(int)LoNullingDACSequenc.LoNullingDACSeqIn];
+            temp[Qp] = nulling[(int)LoNullingDACSequenc.LoNullingDACSeqQp];
+            temp[Qn] = nulling[(int)LoNullingDACSequenc.LoNullingDACSeqQn];
             return temp;
         }
 

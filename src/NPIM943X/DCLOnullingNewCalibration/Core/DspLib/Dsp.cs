@@ -622,7 +622,7 @@ namespace Agilent.NPIM943X.DCLOnullingNewCalibration.Core.DspLib
                 double wtemp = Math.Sin(0.5 * theta);
                 wp.re = -2.0 * wtemp * wtemp;
                 wp.im = Math.Sin(theta);
-                w = (Complex)1.0;
+                w = 1.0;
                 // Here are the two nested inner loops.
                 for (m = 0; m < i; m++)
                 {
@@ -1447,7 +1447,7 @@ namespace Agilent.NPIM943X.DCLOnullingNewCalibration.Core.DspLib
                 indx[j] = imax;
 
                 if (a[j, j].Mag() == 0.0)
-                    a[j, j] = (Complex)tiny;
+                    a[j, j] = tiny;
 
                 if (j != n - 1)
                 {
@@ -2017,7 +2017,7 @@ namespace Agilent.NPIM943X.DCLOnullingNewCalibration.Core.DspLib
                 // When both denominators are zero a step with growing angle is used to get off the
                 // stationary point.
                 Complex dx1 = Math.Max(abp, abm) > 0.0 ? new Complex(m, 0) / gp
-                    : Math.Exp(Math.Log(1.0 + abx)) * new Complex(Math.Cos((double)iter), Math.Sin((double)iter));
+                    : Math.Exp(Math.Log(1.0 + abx)) * new Complex(Math.Cos(iter), Math.Sin(iter));
                 x1 = x - dx1;
                 // Convergence is reached when the step no longer changes x in floating point.
                 if (x.re == x1.re && x.im == x1.im)

@@ -291,7 +291,7 @@ namespace Agilent.NPIM943X.DCLOnullingNewCalibration.Core.DspLib
             if (a == null)
             {
                 // ReSharper disable once CompareNonConstrainedGenericWithNull
-                return b == null ? (Poly)null : b.Clone();
+                return b == null ? null : b.Clone();
             }
 
             // ReSharper disable once CompareNonConstrainedGenericWithNull
@@ -335,7 +335,7 @@ namespace Agilent.NPIM943X.DCLOnullingNewCalibration.Core.DspLib
             // A null b returns a copy of a, or null when both are null.
             if (b == null)
             {
-                return a == null ? (Poly)null : a.Clone();
+                return a == null ? null : a.Clone();
             }
 
             // Starts from -b and adds a; a null a gives -b alone. Like +, the result is not
