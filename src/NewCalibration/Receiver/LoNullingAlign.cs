@@ -52,7 +52,7 @@ namespace Agilent.NewCalibration.Receiver
         #region private data
         ReceiverModule mReceiver;
         AlignmentRecevierModule mAlignRecevier;
-        int mDefaultDacOffset = 43614;
+        int mDefaultDacOffset = LoNullingCal.DefaultNulling;
         PropertyLimits<int> m_Limits_DACoffset;
         PropertyLimits<int> m_Limits_DAC;
         Complex AdjustIQOffset = new Complex(0, 0);
@@ -71,7 +71,7 @@ namespace Agilent.NewCalibration.Receiver
         {
             mReceiver = receiver;
 			mAjustment = null;
-            m_Limits_DACoffset = new PropertyLimits<int>(-43614, 21685);
+            m_Limits_DACoffset = new PropertyLimits<int>(-LoNullingCal.DefaultNulling, 21685);
             m_Limits_DAC = new PropertyLimits<int>(0, 65299);
             mAlignRecevier = new AlignmentRecevierModule(operate);
             this.mDefaultDacOffset = DefaultDacOffset;
@@ -325,7 +325,7 @@ namespace Agilent.NewCalibration.Receiver
                         // Once leakage is below -50, the analyzer uses a lower reference level,
                         // less attenuation and 20 averages, so the floor sits well under the
                         // reading.
-                        if (FeedThrough < -50)
+                        if (FeedThrough < MaxFeedthough)
                         {
                             mAlignRecevier.Setting.AvgNum = 20;
                             mAlignRecevier.Setting.SetTraceType(1, "AVERage");
@@ -459,7 +459,7 @@ namespace Agilent.NewCalibration.Receiver
                 feedthroughUpper = mAlignRecevier.GetFeedThrough();
                 difference = Feedthrough - feedthroughUpper;
 
-                if (Math.Abs(difference - 2) < 0.1 || Feedthrough < -5)
+                if (Math.Abs(difference - Agilent.MimeVia.ModuleDriver.TRxModule.Boards.DownConverter.AbstractIFAttenuator.IfAttenNominalDbPerStep) < 0.1 || Feedthrough < -5)
                 {
                     mReceiver.SetDownConverterIFAtt( IfAttIndex);
                     break;
