@@ -20,10 +20,10 @@ namespace Agilent.NPIM943X.DCLOnullingNewCalibration.Utility
         /// </summary>
         public static string GetAttribute(Enum e)
         {
-            var candidates = e.GetType()
+            var field = e.GetType()
                 .GetField(e.ToString());
 
-            var descs = (Description[])candidates
+            var descs = (Description[])field
                 .GetCustomAttributes(typeof(Description), false);
 
             return descs.Length > 0 ? descs[0].Text : e.ToString();
