@@ -63,15 +63,9 @@ namespace Agilent.NewCalibration.Receiver
             double FeedThrough = 0;
             int MarkerNumber = 1;
             bool IsOverLoad = false;
-            try
-            {
-                this.PXA.Single();
-                FeedThrough = this.PXA.ReadMakerAmplitude(MarkerNumber);
-                IsOverLoad = this.PXA.ReadADCOverload();
-            }
-            finally
-            {
-            }
+            this.PXA.Single();
+            FeedThrough = this.PXA.ReadMakerAmplitude(MarkerNumber);
+            IsOverLoad = this.PXA.ReadADCOverload();
 
             // An overload raises attenuation by 5 only for later sweeps. The value returned is
             // still the overloaded reading, so callers repeat the call to get one taken at the new

@@ -182,8 +182,7 @@ namespace Agilent.NewCalibration.Receiver
             }
             else
             {
-                string str = "\nUnable to sufficiently nil LO feed through at any IF offset from " + string.Format("{0:F}", mReceiver.SecondLoFrequecy);
-                UpdateDebugMessage(str);
+                UpdateDebugMessage("\nUnable to sufficiently nil LO feed through at any IF offset from " + string.Format("{0:F}", mReceiver.SecondLoFrequecy));
                 return 0;
             }
             return totalLoNuliingPointNumber;
@@ -208,15 +207,7 @@ namespace Agilent.NewCalibration.Receiver
             if (PrintDebugEventArg != null && PrintDebugInforMethod != null)
             {
                 PrintDebugEventArg.Message = message;
-                try
-                {
-                    this.PrintDebugInforMethod(printDebugInforArgs);
-
-                }
-                finally
-                {
-
-                }
+                this.PrintDebugInforMethod(printDebugInforArgs);
 
             }
         }
@@ -471,8 +462,6 @@ namespace Agilent.NewCalibration.Receiver
         }
         private double MeasureLoFeedThrough(Complex iq)
         {
-            double Feedthrough = 0;
-
             int iP = (int)Math.Round(mDefaultDacOffset + iq.re);
             int iN = (int)Math.Round(mDefaultDacOffset - iq.re);
             int qP = (int)Math.Round(mDefaultDacOffset + iq.im);
@@ -486,8 +475,7 @@ namespace Agilent.NewCalibration.Receiver
             mReceiver.Set2ndLoNUllDac(iP, iN, qP, qN);
             // A 5 ms wait lets the DACs settle before the leakage is read.
             HiPerfTimer.BusyWait(5e-3);
-            Feedthrough = mAlignRecevier.GetFeedThrough();
-            return Feedthrough;
+            return mAlignRecevier.GetFeedThrough();
         }
 
         #endregion

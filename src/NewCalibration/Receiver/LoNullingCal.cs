@@ -112,9 +112,8 @@ namespace Agilent.NewCalibration.Receiver
 
         internal int[] Query(IfFrequencies ifFreq, double loFreq, int Ip, int In, int Qp, int Qn)
         {
-            int[] mAdcSetting = this.Query(ifFreq, loFreq);
-            int[] sortAdcSetting = SortData(Ip, In, Qp, Qn, mAdcSetting);
-            return sortAdcSetting;
+            int[] adcSetting = this.Query(ifFreq, loFreq);
+            return SortData(Ip, In, Qp, Qn, adcSetting);
         }
         /// <summary>
         /// Ip..Qn are destination slots and must be a permutation of 0..3. A duplicate leaves some

@@ -46,8 +46,7 @@ namespace Agilent.MimeVia.ModuleDriver.TRxModule.Boards.DownConverter
             if (index < 0) index = 0;
             else if (index >= mIFAttSetting.Length)
                 index = mIFAttSetting.Length - 1;
-            IfAttenSetting iaset = mIFAttSetting[index];
-            return iaset;
+            return mIFAttSetting[index];
         }
 
         /// <summary>
